@@ -866,10 +866,10 @@ public class ChatHandler : MonoBehaviour {
 		string[] seq = cmd.Split(':');
 		string chatToAdd = seq[1];
 
-		// For "ENDING", the decision key becomes the chosen ending name, while chatToAdd keeps the
-		// raw value.
+		// For "ENDING", both the decision key and the chat to add become the chosen ending.
 		if (seq[1] == "ENDING") {
 			seq[0] = SelectEndingSequence();
+			chatToAdd = seq[0];
 		}
 
 		if (seq.Length == 3 && int.Parse(seq[2]) >= 10) {
@@ -1110,9 +1110,8 @@ public class ChatHandler : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Uses a 3-character prefix, so convID must be at least 3 characters long. The girlfriend chat
-	/// is matched by "EXG", not "GIRL". It returns an empty string when the prefix is unknown or
-	/// the display name has fewer than 2 characters.
+	/// Uses a 3-character prefix, so convID must be at least 3 characters long. It returns an empty
+	/// string when the prefix is unknown or the display name has fewer than 2 characters.
 	/// </summary>
 	string GetRealConversationName(string convID) {
 		string chatIDStr = convID.Substring(0, 3);
@@ -1123,7 +1122,7 @@ public class ChatHandler : MonoBehaviour {
 			case "WIZ": if (conversations[1].conversationDisplayName.Length > 1) { conversationName = "from " + conversations[1].conversationDisplayName; } break;
 			case "ANO": if (conversations[2].conversationDisplayName.Length > 1) { conversationName = "from " + conversations[2].conversationDisplayName; } break;
 			case "CLI": if (conversations[5].conversationDisplayName.Length > 1) { conversationName = "from " + conversations[5].conversationDisplayName; } break;
-			case "EXG": if (conversations[3].conversationDisplayName.Length > 1) { conversationName = "from " + conversations[3].conversationDisplayName; } break;
+			case "GIR": if (conversations[3].conversationDisplayName.Length > 1) { conversationName = "from " + conversations[3].conversationDisplayName; } break;
 			case "UNK": if (conversations[4].conversationDisplayName.Length > 1) { conversationName = "from " + conversations[4].conversationDisplayName; } break;
 		}
 

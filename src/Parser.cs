@@ -238,19 +238,38 @@ public class Parser : MonoBehaviour
     {
         XmlDocument doc = new XmlDocument();
         doc.XmlResolver = null;
-        doc.Load(_FileLocation + "\\Resources\\" + _FileName);
+        doc.Load(_FileLocation + "/Resources/" + _FileName);
 
         if (doc == null) { Debug.Log("Empty"); }
 
         XmlElement root = doc.DocumentElement;
         XmlNodeList news = root.GetElementsByTagName("news");
+        bs = new BreacherStories();
 
         foreach (XmlElement n in news)
         {
             string nId = n.GetAttribute("id");
             XmlNodeList title = n.GetElementsByTagName("title");
-
+            bs.news.Add(new WorldNews() { id = int.Parse(nId), title = title[0].InnerText, content = n["content"].InnerText });
         }
+
+        // Each glossary entry is a <word> element with a <word> child, so entries are read as the
+        // children of <Glossary>.
+        foreach (XmlElement g in root["Glossary"].ChildNodes)
+        {
+            bs.glossary.Add(new Glossary() { id = int.Parse(g.GetAttribute("id")), word = g["word"].InnerText, partOfSpeech = g["partOfSpeech"].InnerText, explanation = g["explanation"].InnerText });
+        }
+
+        foreach (XmlElement c in root.GetElementsByTagName("chat"))
+        {
+            Chat chat = new Chat() { id = c.GetAttribute("id") };
+            foreach (XmlElement b in c.GetElementsByTagName("bubble"))
+            {
+                chat.bubbles.Add(new Bubble() { answer = int.Parse(b.GetAttribute("answer")), points = b.GetAttribute("points"), text = b["text"].InnerText });
+            }
+            bs.chats.Add(chat);
+        }
+        Debug.Log("Loaded " + bs.news.Count + " news, " + bs.glossary.Count + " words, " + bs.chats.Count + " chats");
     }
 
 	public void SaveToFile()
