@@ -229,7 +229,7 @@ public static class Scenes
             {
                 p.gameObject.AddComponent<CanvasGroup>().alpha = 0;
                 p.gameObject.AddComponent<NotifBox>();
-                Label("Headline", Add<Button>("OpenNews", p).transform);
+                Label("Title", Add<Button>("OpenNews", p).transform);
                 Add<Button>("DismissNews", p);
             });
             Label("Title", glossary.transform, "GAME_MENU_GLOSSARY");

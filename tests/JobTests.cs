@@ -57,4 +57,260 @@ public class JobTests : GameTest
         Assert.Contains("[Anonymous]", Screen);
         Assert.DoesNotContain("[Jaks]", Screen);
     }
+
+    [Fact]
+    public void LoginScreenNewsOpensOrDismissesAnArticleAndTheNextOneAppears()
+    {
+        NewGame();
+        pp.numOfNewsArticlesUnlocked.AddRange(new[] { 1, 2, 3 });
+        pp.SaveData();
+        Relaunch();
+        Wait(0.5f);
+
+        Assert.Equal(3, Host.Show().Count(l => l == "[OpenNews]"));
+        Assert.DoesNotContain("Leaked files name a secret client", Screen);
+        Click("OpenNews");
+        Wait(1);
+        Assert.Contains("Millions of customers could not reach their accounts for six hours on Monday.", Screen);
+        Assert.True(pp.discarted[0]);
+        Assert.Contains("Leaked files name a secret client", Screen);
+        Click("Close");
+        Click("DismissNews");
+        Wait(1);
+        Assert.True(pp.discarted[1]);
+        Assert.DoesNotContain("Hacker group claims city grid attack", Screen);
+        Assert.Equal(2, Host.Show().Count(l => l == "[OpenNews]"));
+    }
+
+    [Fact]
+    public void PanelsOpenFromTheSideMenuAndEscapeGoesBack()
+    {
+        NewGame();
+        UIHandler ui = Find<UIHandler>();
+        var panels = new[] { ("News", ui.newsPanel), ("Glossary", ui.glossaryPanel), ("Settings", ui.settingsPanel), ("Credits", ui.creditsPanel), ("Restart", ui.restartPanel), ("Exit", ui.exitPanel) };
+        foreach (var (button, panel) in panels)
+        {
+            Click(button);
+            Wait(1);
+            Assert.Equal(1f, panel.alpha);
+            Engine.PressKey(KeyCode.Escape);
+            Wait(1);
+            Assert.Equal(0f, panel.alpha);
+            Assert.Equal(1f, ui.mainPanel.alpha);
+        }
+        Click("Settings");
+        Wait(1);
+        Click("Settings");
+        Wait(1);
+        Assert.Equal(1f, ui.mainPanel.alpha);
+        Click("Lock");
+        Wait(1);
+        Assert.Equal(1f, ui.loginPanel.alpha);
+        Engine.PressKey(KeyCode.Escape);
+        Wait(1);
+        Assert.Equal(1f, ui.loginPanel.alpha);
+    }
+
+    [Fact]
+    public void ReadingAChatShowsMessagesOneByOneThenTwoChoices()
+    {
+        NewGame();
+        Click("Anonymous");
+        Assert.Single(Bubbles(2));
+        Wait(2.2f);
+        Assert.Equal(-145f, Chat.typingtWindow.anchoredPosition.y);
+        Assert.Equal(2, Bubbles(2).Count);
+        string dots = Named("Dots").GetComponent<Text>().text;
+        Wait(1);
+        Assert.NotEqual(dots, Named("Dots").GetComponent<Text>().text);
+        Read(null, 2);
+
+        Assert.Equal("Who are you?", Chat.answer1.text);
+        Assert.Equal("What skills?", Chat.answer2.text);
+        Assert.Equal(0f, Chat.answerWindow.anchoredPosition.y);
+        Wait(5);
+        Assert.Equal(2, Bubbles(2).Count);
+    }
+
+    [Fact]
+    public void AnsweringPlaysTheChosenBranchAndSavesTheDecision()
+    {
+        NewGame();
+        Read("Anonymous", 2);
+        Click("Answer2");
+        Wait(4);
+
+        Assert.Equal("What skills?", Bubbles(2)[2]);
+        Assert.Equal("You know very well. Your last backdoor was clever.", Bubbles(2)[3]);
+        Assert.Equal(-200f, Chat.answerWindow.anchoredPosition.y);
+        Relaunch();
+        Assert.Equal(new[] { false }, pp.convAnonymous[0].answers);
+        Assert.Contains("You know very well. Your last backdoor was clever.", Bubbles(2));
+    }
+
+    [Fact]
+    public void StoryCommandsInMessagesChangeTheGame()
+    {
+        NewGame();
+        Read("Anonymous", 2);
+        ChatHandler chat = Chat;
+
+        chat.ProcessParameters("GL:Backdoor");
+        Assert.True(Named("Backdoor").activeSelf);
+        Assert.Equal("Backdoor added to the glossary", chat.notification.GetChild(0).GetComponent<Text>().text);
+        chat.ProcessParameters("WN:WN2|WN:WN3:60");
+        Assert.Equal(new[] { 0, 1 }, pp.numOfNewsArticlesUnlocked);
+        Assert.Equal("WN3", pp.wnUnlocks.Single().id);
+        chat.ProcessParameters("VPN");
+        Assert.True(chat.cyberGobler.activeSelf);
+        chat.ProcessParameters("UNLOCK:JAKS01|NAME:JAKS:Jay|DESC:JAKS:Friend");
+        Assert.True(Conversation(0).HasConversation());
+        Assert.Equal("Jay", pp.chatNames[0]);
+        Assert.Equal("Friend", Conversation(0).conversationDescription);
+        chat.ProcessParameters("UNLOCK:UNKN01:30");
+        Assert.Equal("UNKN01", pp.chatUnlocks.Single().id);
+        chat.ProcessParameters("THEME:2|GLITCH:3");
+        Wait(1.5f);
+        Assert.Equal(2, pp.currenTrack);
+        Assert.Equal(3, pp.disturbance);
+        chat.ProcessParameters("P:ANO01_1_A");
+        Assert.Equal("ANO01_1_A", Conversation(2).chatPieces.Last().chat.id);
+        chat.ProcessParameters("KILLCONV");
+        Assert.DoesNotContain(Conversation(2).chatPieces, p => p.chat.id == "ANO01");
+        chat.ProcessParameters("UNLOCK:ENDING");
+        Assert.Equal("ANO11", Conversation(2).chatPieces[0].chat.id);
+        chat.ProcessParameters("RESTART");
+        Assert.True(chat.restartImg.gameObject.activeSelf);
+        Assert.True(pp.resetDevice);
+    }
+
+    [Fact]
+    public void TimedUnlocksComeWhenTheirTimeComesWithAPhoneNotification()
+    {
+        NewGame();
+        Chat.ProcessParameters("UNLOCK:ANO02:10|WN:WN4:20");
+        Assert.Contains("notification 0 in 10 s: New message: You have a new message from Anonymous", Printed);
+        Wait(2);
+        Assert.DoesNotContain(Conversation(2).chatPieces, p => p.chat.id == "ANO02");
+
+        pp.chatUnlocks[0].time = DateTime.Now.AddSeconds(4);
+        pp.wnUnlocks[0].time = DateTime.Now;
+        Wait(1.1f);
+        Assert.Equal("ANO02", Conversation(2).chatPieces[0].chat.id);
+        Assert.Empty(pp.chatUnlocks);
+        Assert.Contains("notification 0 cancelled", Printed);
+        Assert.Contains(3, pp.numOfNewsArticlesUnlocked);
+        Assert.Empty(pp.wnUnlocks);
+    }
+
+    [Fact]
+    public void FinishedChatsAddTheirPercentAndClientProgressIsKept()
+    {
+        NewGame();
+        Read("Anonymous", 2);
+        Click("Answer1");
+        Read(null, 2);
+        Assert.Equal("10%", Named("Progress").GetComponent<Text>().text);
+        Chat.AddConversation("CLIENT01");
+        Read("Back", 5);
+        Read("Client", 5);
+        Click("Answer1");
+        Read(null, 5);
+
+        Assert.Equal("30%", Named("Progress").GetComponent<Text>().text);
+        Assert.Equal(20, pp.curProgress);
+        Click("Back");
+        Wait(1);
+        Relaunch();
+        Assert.Equal(20, pp.curProgress);
+    }
+
+    [Fact]
+    public void RelaunchReplaysSavedChatsAnswersAndUnlocks()
+    {
+        NewGame();
+        Read("Anonymous", 2);
+        Click("Answer1");
+        Read(null, 2);
+        var bubbles = Bubbles(2);
+        Relaunch();
+
+        Assert.Equal(bubbles, Bubbles(2));
+        Assert.True(Conversation(0).HasConversation());
+        Assert.True(Named("Cracker").activeSelf);
+        Assert.Equal(1f, Find<UIHandler>().loginPanel.alpha);
+    }
+
+    [Fact]
+    public void ADemoSaveIsTakenOverAndAFinishedDemoAddsANO04()
+    {
+        Application.persistentDataPath = Path.Combine(saveFolder, "com.Dalretix.BreacherStory1Demo");
+        Directory.CreateDirectory(Application.persistentDataPath);
+        NewGame();
+        pp.freeVersionFinished = true;
+        pp.notRateGame = true;
+        pp.SaveData();
+        Engine.Reset();
+        Application.persistentDataPath = Path.Combine(saveFolder, "com.Dalretix.BreacherStory1");
+        Directory.CreateDirectory(Application.persistentDataPath);
+        Start();
+
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "breacherstories.dat")));
+        Assert.False(pp.notRateGame);
+        Assert.False(pp.freeVersionFinished);
+        Assert.Equal(new[] { "ANO01", "ANO04" }, pp.convAnonymous.Select(t => t.id));
+        Assert.Equal("ANO04", Conversation(2).chatPieces[0].chat.id);
+    }
+
+    [Fact]
+    public void AFinishedClientChatShowsItsEndTextAndIsClearedWhenLeft()
+    {
+        NewGame();
+        Chat.AddConversation("CLIENT01");
+        Read("Client", 5);
+        Click("Answer2");
+        Read(null, 5);
+        Wait(2);
+        Assert.Equal(0f, Chat.endTextWindow.anchoredPosition.y);
+        Assert.Contains("The client has left the chat.", Screen);
+        Click("Back");
+        Wait(1);
+
+        Assert.Empty(Bubbles(5));
+        Assert.False(pp.chatVisible[5]);
+        Assert.Empty(pp.convClient);
+        Assert.Equal(-160f, Chat.endTextWindow.anchoredPosition.y);
+        Assert.DoesNotContain("[Client]", Screen);
+    }
+
+    [Fact]
+    public void GlossaryPanelListsTheWordsAndShowsTheUnlockedOnes()
+    {
+        NewGame();
+        Click("Glossary");
+        Wait(1);
+        Assert.Equal(5, FindAll<GlossaryController>().Single().words.Count);
+        Assert.Contains("A person who breaks into computer systems, often to do harm.", Screen);
+        Assert.DoesNotContain("Backdoor", Screen);
+        Chat.ProcessParameters("GL:Backdoor");
+        Assert.Contains("A secret way into a system that skips its normal checks.", Screen);
+    }
+
+    [Fact]
+    public void NewsPanelListsUnlockedArticlesAndTheTickerScrollsTheNewest()
+    {
+        NewGame();
+        Click("News");
+        Wait(1);
+        Assert.Contains("Bank outage blamed on routine update", Screen);
+        Assert.DoesNotContain("Hacker group claims city grid attack", Screen);
+        Chat.ProcessParameters("WN:WN2");
+
+        Assert.Contains("Hacker group claims city grid attack", Screen);
+        Text ticker = Named("Headline").GetComponent<Text>();
+        Assert.Equal("Hacker group claims city grid attack", ticker.text.Trim());
+        float x = ticker.GetComponent<RectTransform>().anchoredPosition.x;
+        Wait(1);
+        Assert.True(ticker.GetComponent<RectTransform>().anchoredPosition.x < x - 70);
+    }
 }
