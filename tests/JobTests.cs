@@ -313,4 +313,301 @@ public class JobTests : GameTest
         Wait(1);
         Assert.True(ticker.GetComponent<RectTransform>().anchoredPosition.x < x - 70);
     }
+
+    [Fact]
+    public void SettingsSwitchMusicAndEffects()
+    {
+        NewGame();
+        UIHandler ui = Find<UIHandler>();
+        Click("Settings");
+        Wait(1);
+        Click("Music");
+        Assert.False(pp.soundMusic);
+        Assert.False(AudioHandler.ah.GetComponents<AudioSource>()[0].isPlaying);
+        Assert.Contains("OFF", Screen);
+        Click("FX");
+        Assert.False(pp.soundFX);
+        Assert.True(ui.muteImage.enabled);
+        Click("SoundAndFX");
+        Assert.True(pp.soundMusic && pp.soundFX);
+        Assert.False(ui.muteImage.enabled);
+        Assert.True(AudioHandler.ah.GetComponents<AudioSource>()[0].isPlaying);
+        Click("SoundAndFX");
+        Assert.False(pp.soundMusic || pp.soundFX);
+    }
+
+    [Fact]
+    public void SettingsSwitchFastModeAndNotifications()
+    {
+        NewGame();
+        Chat.ProcessParameters("UNLOCK:ANO02:10|UNLOCK:UNKN01:20");
+        Click("Settings");
+        Wait(1);
+        Click("FastMode");
+        Click("Notifications");
+
+        Assert.True(pp.notificationsDisabled);
+        Assert.Contains("notification 0 cancelled", Printed);
+        Assert.Contains("notification 1 cancelled", Printed);
+        Click("Notifications");
+        Assert.Contains("notification 1 in 19 s", Printed);
+        Chat.ProcessParameters("UNLOCK:JAKS01:120");
+        Assert.Contains("notification 2 in 60 s", Printed);
+        Relaunch();
+        Assert.True(pp.fastMode);
+    }
+
+    [Fact]
+    public void ChangingTheLanguageRelocalizesTheTexts()
+    {
+        NewGame();
+        Click("Settings");
+        Wait(1);
+        Click("Language");
+        Wait(0.5f);
+        Assert.Contains("Choose your language", Screen);
+        Click("French");
+        Wait(1);
+
+        Assert.Equal(1, pp.languageSelected);
+        Assert.Contains("Bon retour", Screen);
+        Assert.Contains("Bonjour. Tu ne me connais pas, mais moi je te connais.", Bubbles(2));
+        Click("SignIn");
+        Wait(1);
+        Click("Settings");
+        Wait(1);
+        Assert.Contains("Réglages", Host.Show());
+        LanguageManager.Instance.SetLanguage(0, 0);
+        Click("Relocalize");
+        Assert.Contains("Settings", Host.Show());
+    }
+
+    [Fact]
+    public void RestartingTheGameWipesTheProgress()
+    {
+        NewGame();
+        Read("Anonymous", 2);
+        Click("Back");
+        Wait(1);
+        Click("Restart");
+        Wait(1);
+        Click("RestartGame");
+        Wait(1);
+
+        Assert.False(pp.genderSelected);
+        Assert.Empty(pp.convAnonymous);
+        Assert.Contains("[Male]", Screen);
+        Relaunch();
+        Assert.Empty(pp.convAnonymous);
+    }
+
+    [Fact]
+    public void RatingPromptStarsStorePageFeedbackAndExit()
+    {
+        NewGame();
+        Click("Exit");
+        Wait(1);
+        Assert.Equal(1f, Find<UIHandler>().exitPanel.alpha);
+        Engine.PressKey(KeyCode.Escape);
+        Wait(1);
+        Chat.AddConversation("ANO03");
+        Click("Exit");
+        Wait(1);
+        Assert.Contains("Do you like the game?", Screen);
+        Click("Rate");
+        Assert.Contains("Pick a number of stars first.", Screen);
+        Click("Star2");
+        Click("Rate");
+        Assert.Contains("Sorry to hear that. Tell us what to make better.", Screen);
+        Click("Email");
+        Assert.Contains("open URL: mailto:feedback@examplegamestudio.example?subject=User%20Feedback", Printed);
+        Click("Star5");
+        Click("Rate");
+        Wait(1);
+        Assert.Contains("open URL: https://play.google.com/store/apps/details", Printed);
+        Assert.True(pp.notRateGame);
+        Assert.Contains("Leave the game?", Screen);
+        Click("Quit");
+        Assert.True(Engine.QuitRequested);
+    }
+
+    [Fact]
+    public void NotRatingGoesToExitAndSocialLinksOpen()
+    {
+        NewGame();
+        Chat.AddConversation("ANO03");
+        Click("Exit");
+        Wait(1);
+        Click("DontRate");
+        Wait(1);
+        Assert.Contains("Leave the game?", Screen);
+        Relaunch();
+        Assert.True(pp.notRateGame);
+        Click("SignIn");
+        Wait(1);
+        Click("Credits");
+        Wait(1);
+        Click("Twitter");
+        Assert.Contains("open URL: https://twitter.com/examplegamestudio", Printed);
+    }
+
+    [Fact]
+    public void ADeviceRestartRebootsOnTheNextStartOfMain()
+    {
+        NewGame();
+        Chat.ProcessParameters("RESTART");
+        Wait(5);
+        UIHandler ui = Find<UIHandler>();
+        Assert.True(ui.clickBlock.gameObject.activeSelf);
+        Assert.False(pp.resetDevice);
+        Assert.Contains("BOOT SYSTEM RECOVERY", Screen);
+        Wait(30);
+
+        Assert.False(ui.clickBlock.gameObject.activeSelf);
+        Assert.Contains("sound: play Reboot", Printed);
+        Assert.Contains("[SignIn]", Screen);
+    }
+
+    [Fact]
+    public void TheEndGamePlaysTheMovieFourEndTextsAndReturnsToTheMainMenu()
+    {
+        NewGame();
+        Click("Anonymous");
+        Chat.ProcessParameters("ENDGAME");
+        Assert.Contains("movie: endclip.mp4", Printed);
+        Assert.True(pp.gameFinished);
+        Text end = Find<UIHandler>().clickBlock.transform.GetChild(2).GetComponent<Text>();
+        Wait(2);
+        Assert.Equal("Every system has a way in.", end.text);
+        Wait(5.5f);
+        Assert.Equal("Every choice left a trace.", end.text);
+        Wait(16);
+
+        Assert.Equal("", end.text);
+        Assert.Equal(1f, Find<UIHandler>().mainPanel.alpha);
+        Assert.Contains("[Anonymous]", Screen);
+    }
+
+    [Fact]
+    public void MusicCrossFadesAndMessagesPlayTheirSounds()
+    {
+        NewGame();
+        AudioSource[] sources = AudioHandler.ah.GetComponents<AudioSource>();
+        Chat.ProcessParameters("THEME:1");
+        Wait(0.5f);
+        Assert.Equal("Theme2", sources[1].clip.name);
+        Assert.InRange(sources[0].volume, 0.3f, 0.7f);
+        Wait(1);
+        Assert.False(sources[0].isPlaying);
+        Assert.Equal(1, pp.currenTrack);
+        Read("Anonymous", 2);
+        Assert.Contains("sound: play UnreadMessage", Printed);
+        Chat.ProcessParameters("UNLOCK:JAKS01:10");
+        pp.chatUnlocks[0].time = DateTime.Now;
+        Wait(1.1f);
+        Assert.Contains("sound: play FirstMessage", Printed);
+    }
+
+    [Fact]
+    public void GlitchLevelsDisturbTheScreenAndThePortrait()
+    {
+        NewGame();
+        FlickManager fm = Find<FlickManager>();
+        Chat.ProcessParameters("GLITCH:3");
+        Click("News");
+        Wait(1);
+        Click("Home");
+        bool screen = false, portrait = false;
+        for (int i = 0; i < 600 && !(screen && portrait); i++)
+        {
+            Wait(Host.FrameTime);
+            screen |= fm.screen.GetComponent<Image>().sprite != fm.screen.flickImgs[0];
+            portrait |= fm.portrait.GetComponent<Image>().sprite != fm.portrait.flickImgs[0];
+        }
+
+        Assert.True(screen && portrait);
+        Assert.Contains("sound: play Glitch", Printed);
+        Chat.SetGlitch(9);
+        Assert.Equal(0, pp.disturbance);
+    }
+
+    [Fact]
+    public void TheClockShowsTimeAndDayInTheChosenLanguage()
+    {
+        NewGame();
+        DateTime now = DateTime.Now;
+        Assert.Contains(now.Hour + ":" + now.Minute.ToString("00"), Screen);
+        Assert.Contains(now.DayOfWeek.ToString().Substring(0, 3), Screen);
+        LanguageManager.Instance.SetLanguage(1, 0);
+        Wait(2);
+        Assert.Contains(new[] { "Dim", "Lun", "Mar", "Mer", "Jeu", "Ven", "Sam" }[(int)now.DayOfWeek], Screen);
+    }
+
+    [Fact]
+    public void ChatIconsShowKnownContactsAndTheUnreadDotBlinks()
+    {
+        NewGame();
+        Assert.DoesNotContain("[Jaks]", Screen);
+        Chat.ProcessParameters("UNLOCK:JAKS01");
+        Assert.Contains("[Jaks]", Screen);
+        Transform icon = Named("Jaks").transform;
+        Assert.True(icon.GetChild(2).gameObject.activeSelf);
+        var alphas = new System.Collections.Generic.HashSet<float>();
+        for (int i = 0; i < 120; i++, Wait(Host.FrameTime)) alphas.Add(icon.GetChild(2).GetComponent<Image>().color.a);
+        Assert.True(alphas.Count > 10);
+        Read("Jaks", 0);
+        Click("Back");
+        Wait(1);
+        Assert.True(icon.GetChild(0).gameObject.activeSelf);
+        Assert.False(icon.GetChild(2).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheParserSceneWritesTheStoryAndLoadDataReadsItBack()
+    {
+        Start("Parser");
+        Parser parser = Find<Parser>();
+        BreacherStories parsed = parser.bs;
+        Assert.True(File.Exists(Path.Combine(Application.dataPath, "Resources", "Test.xml")));
+        Click("Load");
+
+        Assert.NotSame(parsed, parser.bs);
+        Assert.Equal(parsed.news.Select(n => (n.id, n.title, n.content)), parser.bs.news.Select(n => (n.id, n.title, n.content)));
+        Assert.Equal(parsed.glossary.Select(g => (g.id, g.word, g.partOfSpeech, g.explanation)), parser.bs.glossary.Select(g => (g.id, g.word, g.partOfSpeech, g.explanation)));
+        Assert.Equal(parsed.chats.SelectMany(c => c.bubbles.Select(b => (c.id, b.answer, b.points, b.text))), parser.bs.chats.SelectMany(c => c.bubbles.Select(b => (c.id, b.answer, b.points, b.text))));
+    }
+
+    [Fact]
+    public void TheTestPanelAddsAChatAndSwitchesFastMode()
+    {
+        NewGame();
+        Click("TestPanel");
+        Assert.Equal(0f, Named("TestPanel").GetComponent<RectTransform>().anchoredPosition.x);
+        Host.Run("type JAKS01", out _);
+        Click("AddChat");
+        Assert.Equal("JAKS01", Conversation(0).chatPieces.Single().chat.id);
+        Click("TestFastMode");
+        Click("TestPanel");
+        Assert.Equal(-360f, Named("TestPanel").GetComponent<RectTransform>().anchoredPosition.x);
+        Relaunch();
+        Assert.True(pp.fastMode);
+    }
+
+    [Fact]
+    public void PlayVideoPlaysTheEndClip()
+    {
+        NewGame();
+        Click("Credits");
+        Wait(1);
+        Click("PlayVideo");
+        Assert.Contains("movie: endclip.mp4", Printed);
+    }
+
+    [Fact]
+    public void Benchmark03SpawnsItsTextObjects()
+    {
+        Start("Benchmark03");
+        Assert.Equal(Enumerable.Repeat("@", 12), Host.Show());
+        Assert.All(FindAll<TMPro.TextMeshPro>(), t => Assert.Equal(96, t.fontSize));
+    }
 }

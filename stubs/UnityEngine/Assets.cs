@@ -28,7 +28,6 @@ namespace UnityEngine
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public Material(string name) { this.name = name; }
         public void SetFloat(string property, float value) { floats[property] = value; }
-        public float GetFloat(string property) { return floats.TryGetValue(property, out float v) ? v : 0; }
     }
 
     public class Font : Object
