@@ -66,7 +66,7 @@ namespace UnityEngine
                 if (inv.at > time || !invokes.Contains(inv)) continue;
                 invokes.Remove(inv);
                 if (inv.owner.destroyed) continue;
-                if (inv.rate >= 0) invokes.Add((inv.owner, inv.method, inv.at + Math.Max(inv.rate, deltaTime), inv.rate));
+                invokes.Add((inv.owner, inv.method, inv.at + Math.Max(inv.rate, deltaTime), inv.rate));
                 try { inv.method.Invoke(inv.owner, null); }
                 catch (TargetInvocationException e) { Fail(e.InnerException); }
             }

@@ -149,8 +149,6 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) { Engine.coroutines.RemoveAll(co => co.routine == routine); }
 
-        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1); }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
     }
 }

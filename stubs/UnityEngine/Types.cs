@@ -70,7 +70,7 @@ namespace UnityEngine
         public static float time { get { return (float)Engine.time; } }
     }
 
-    public enum KeyCode { None, Escape, Return, Space }
+    public enum KeyCode { None, Escape }
 
     public static class Input
     {
