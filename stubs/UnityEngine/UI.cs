@@ -9,7 +9,7 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         Material graphicMaterial;
-        public Material material { get { return graphicMaterial ?? (graphicMaterial = new Material("UI")); } set { graphicMaterial = value; } }
+        public Material material { get { return graphicMaterial ?? (graphicMaterial = new Material("UI")); } }
     }
 
     public class MaskableGraphic : Graphic { }
