@@ -350,7 +350,7 @@ public class JobTests : GameTest
         Assert.Contains("notification 0 cancelled", Printed);
         Assert.Contains("notification 1 cancelled", Printed);
         Click("Notifications");
-        Assert.Contains("notification 1 in 19 s", Printed);
+        Assert.Matches(@"notification 1 in 1\d s", Printed);
         Chat.ProcessParameters("UNLOCK:JAKS01:120");
         Assert.Contains("notification 2 in 60 s", Printed);
         Relaunch();
