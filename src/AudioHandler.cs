@@ -38,6 +38,11 @@ public class AudioHandler : MonoBehaviour {
     /// </summary>
     int curTrack;
 
+    /// <summary>
+    /// Index of the last requested track, which the music ends on once the queued fades finish
+    /// </summary>
+    int requestedTrack;
+
     bool firstIsPlaying = true;
 
     IEnumerator curTransition;
@@ -72,6 +77,7 @@ public class AudioHandler : MonoBehaviour {
         sound = PlayerPreferences.pp.soundMusic;
         fx = PlayerPreferences.pp.soundFX;
         curTrack = PlayerPreferences.pp.currenTrack;     
+        requestedTrack = curTrack;
         PlayMusic();
     }
 
@@ -85,6 +91,7 @@ public class AudioHandler : MonoBehaviour {
         // no index check.
         if ( !sound) {
             curTrack = trackIndex;
+            requestedTrack = trackIndex;
             PlayerPreferences.pp.currenTrack = trackIndex;
             PlayerPreferences.pp.SaveData();
             PlayMusic();
@@ -96,10 +103,11 @@ public class AudioHandler : MonoBehaviour {
             return;
         }
 
-        // Compared against the saved track, which changes only when a fade finishes.
-        if (trackIndex == PlayerPreferences.pp.currenTrack) {
+        // Compared against the last requested track, so switching back during a fade is queued.
+        if (trackIndex == requestedTrack) {
             return;
         }
+        requestedTrack = trackIndex;
 
         // Only one fade runs at a time. Requests made during a fade are queued and started when it
         // ends.
@@ -155,10 +163,10 @@ public class AudioHandler : MonoBehaviour {
         //If new theme song was loaded, runs that transition
         curTransition = null;
         if (transitionList.Count > 0) {
-            // The newest queued request runs next; older ones stay in the list for later.
-            curTransition = transitionList[transitionList.Count - 1];
+            // The oldest queued request runs next, so the music ends on the latest choice.
+            curTransition = transitionList[0];
             StartCoroutine(curTransition);
-            transitionList.RemoveAt(transitionList.Count - 1);
+            transitionList.RemoveAt(0);
         }
     }
 
@@ -200,11 +208,14 @@ public class AudioHandler : MonoBehaviour {
     /// Play the current track.
     /// </summary>
     public void PlayMusic() {
-        // Restarts the current track from the beginning on source 0 at full volume.
+        // Restarts the current track from the beginning on source 0 at full volume; source 0 is
+        // then the channel faded out on the next switch.
         if (sound) {
             audioSources[0].clip = themeMusic[curTrack];
             audioSources[0].volume = 1;
             audioSources[0].Play();
+            audioSources[1].Stop();
+            firstIsPlaying = true;
         }
         else {
             audioSources[0].clip = themeMusic[curTrack];

@@ -36,7 +36,7 @@ public class ChatBubble : MonoBehaviour {
 		float textWidth = LayoutUtility.GetPreferredWidth (content.GetComponent<RectTransform> ());
 
         // Long text is wrapped inside a 450-wide box; short text gets 52 units of padding.
-        if (textWidth > 454)
+        if (textWidth > 450)
         {
             //Sets boundaries of the textObject
             content.GetComponent<RectTransform>().sizeDelta = new Vector2(450f, 200f);

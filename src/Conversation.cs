@@ -279,11 +279,16 @@ public class Conversation : MonoBehaviour
     public void ChosenAnswer(int answer)
     {
         // Answer 1 shows the first option and skips the second; answer 2 skips the first and shows
-        // the second. In both cases both choice bubbles are consumed.
+        // the second. In both cases both choice bubbles are consumed, and a piece that ends with
+        // them is removed.
         if (answer == 1)
         {
             SpawnNextBubble();
             chatPieces[chatPieces.Count - 1].bubbleCount++;
+            if (IsLastBubble())
+            {
+                RemoveLastChat();
+            }
         }
         else
         {
@@ -302,11 +307,11 @@ public class Conversation : MonoBehaviour
 
         string convName = chatPieces[chatPieces.Count - 1].chat.id;
 
-        // Walks backwards so RemoveAt does not shift indexes still to be visited. Only pieces
-        // whose id equals the base id are removed.
+        // Walks backwards so RemoveAt does not shift indexes still to be visited. Every piece of
+        // the same base id is removed, the base chat and its suffixed branches.
         for (int i = chatPieces.Count - 1; i >= 0; i--)
         {
-            if (convName.Split('_')[0] == chatPieces[i].chat.id)
+            if (convName.Split('_')[0] == chatPieces[i].chat.id.Split('_')[0])
                 chatPieces.RemoveAt(i);
         }
 

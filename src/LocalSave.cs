@@ -13,7 +13,7 @@ public class PlayerPreferences : MonoBehaviour {
 
 	public bool genderSelected = false;
 	public int selectedGender;
-	public int languageSelected;// 0 => English, 1 => Russian;
+	public int languageSelected;// 0 => English, 1 => French;
 	public List<int> numOfNewsArticlesUnlocked;
 
 

@@ -94,6 +94,8 @@ public class UIHandler : MonoBehaviour
         TurnPanelOffImed(exitPanel);
         TurnPanelOffImed(rateUsPanel);
 
+        animRunning = false;
+
         // A returning player skips character choice and lands on the login screen; the portrait
         // path uses the index plus one, so selectedGender 0 loads "Char1/Char1".
         if (PlayerPreferences.pp.genderSelected)
@@ -120,8 +122,6 @@ public class UIHandler : MonoBehaviour
         }
 
         rateUsController.Initialize();
-
-        animRunning = false;
 
         // Refreshes the clock every 2 seconds, so the shown minute can lag the real one by up to 2
         // seconds.

@@ -117,17 +117,24 @@ public class RuleTests : GameTest
         Assert.Equal("10%", Named("Progress").GetComponent<UnityEngine.UI.Text>().text);
         Assert.False(c.IsNextBubbleAnswer());
         Assert.Equal("", c.BasechatID());
+
+        c.chatPieces.Add(new ChatPiece(new Chat { id = "ANO02", bubbles = { new Bubble { text = "Ready?" }, new Bubble { answer = 1, text = "Yes" }, new Bubble { answer = 2, text = "No" } } }));
+        c.SpawnNextBubble();
+        c.ChosenAnswer(1);
+        Assert.False(c.HasConversation());
+        Assert.Equal("20%", Named("Progress").GetComponent<UnityEngine.UI.Text>().text);
     }
 
     [Fact]
-    public void KillingAConversationDropsTheBaseChatAndCreditsIt()
+    public void KillingAConversationDropsTheBaseChatWithItsBranchesAndCreditsIt()
     {
         NewGame();
         Conversation c = Conversation(2);
+        c.AddConversation("ANO02", false);
         c.AddConversation("ANO01_1_A", true);
         c.KillConversation();
 
-        Assert.Equal("ANO01_1_A", c.chatPieces.Single().chat.id);
+        Assert.Equal("ANO02", c.chatPieces.Single().chat.id);
         Assert.Equal("10%", Named("Progress").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(0, pp.curProgress);
     }
@@ -195,11 +202,24 @@ public class RuleTests : GameTest
         AudioHandler.ah.SwitchMusic(1);
         AudioHandler.ah.SwitchMusic(2);
         AudioHandler.ah.SwitchMusic(7);
+        AudioHandler.ah.SwitchMusic(1);
         Wait(1.2f);
         Assert.Equal(1, pp.currenTrack);
         Wait(1.2f);
         Assert.Equal(2, pp.currenTrack);
-        Assert.Equal("Theme3", sources[0].clip.name);
+        Wait(1.2f);
+        Assert.Equal(1, pp.currenTrack);
+        AudioHandler.ah.SwitchMusic(0);
+        Wait(0.5f);
+        AudioHandler.ah.SwitchMusic(1);
+        Wait(2.4f);
+        Assert.Equal(1, pp.currenTrack);
+
+        AudioHandler.ah.SetSound(true);
+        Assert.Equal("Theme2", sources.Take(2).Single(s => s.isPlaying).clip.name);
+        AudioHandler.ah.SwitchMusic(2);
+        Wait(0.5f);
+        Assert.Equal(new[] { "Theme2", "Theme3" }, sources.Take(2).Select(s => s.clip.name));
         AudioHandler.ah.SetSound(false);
         AudioHandler.ah.SwitchMusic(0);
 
