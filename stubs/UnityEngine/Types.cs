@@ -120,8 +120,9 @@ namespace UnityEngine
         {
             get
             {
-                return persistentPath ?? Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
-                    ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "chat-game");
+                // The engine makes the folder, as a phone has it ready for the app.
+                return System.IO.Directory.CreateDirectory(persistentPath ?? Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")
+                    ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "chat-game")).FullName;
             }
             set { persistentPath = value; }
         }
