@@ -942,10 +942,10 @@ public class ChatHandler : MonoBehaviour {
 	/// becomes 30 seconds from now.
 	/// </summary>
 	void AddNewsArticleDelayed(string cmd, string time) {
-		int min;
-		min = int.Parse(time);
+		int seconds;
+		seconds = int.Parse(time);
 
-		if (PlayerPreferences.pp.fastMode && min > 30) { min = 30; }
+		if (PlayerPreferences.pp.fastMode && seconds > 30) { seconds = 30; }
 
 		// notifID is one more than the last entry's, so ids keep increasing as long as entries are
 		// appended in order. An empty list starts at 0.
@@ -956,7 +956,7 @@ public class ChatHandler : MonoBehaviour {
 
 		PlayerPreferences.pp.wnUnlocks.Add(
 			new WNUnlock() {
-				id = cmd, notifID = id, time = DateTime.Now.AddSeconds(min)
+				id = cmd, notifID = id, time = DateTime.Now.AddSeconds(seconds)
 			}
 		);
 	}

@@ -22,7 +22,7 @@ public class FlickManager : MonoBehaviour
     /// </summary>
     IEnumerator animation;
 
-    private void Awke()
+    private void Awake()
     {
         disturbance = 0;
     }
@@ -160,12 +160,12 @@ public class FlickManager : MonoBehaviour
                 for (int i = 0; i < 5; i++)
                 {
                     mat.SetFloat("_Burn", Random.Range(1f, 7f));
-                    int count = 3;
+                    int framesToSkip = 3;
 
                     //3 skips of frame
-                    while (count > 0)
+                    while (framesToSkip > 0)
                     {
-                        count--;
+                        framesToSkip--;
 
                         yield return 0;
                     }

@@ -143,8 +143,8 @@ public class Parser : MonoBehaviour
                 // Collects exactly two answer lines. A "<set X>" line, bare or tab-indented, in
                 // front of one is stored in p: "<set " and the last character are cut, so "<set
                 // trust+1>" becomes "trust+1".
-                int frame = 0, i = 1;
-                while(frame < 2)
+                int answerNum = 0, i = 1;
+                while(answerNum < 2)
                 {
                     Debug.Log("Adding answers");
                     if(elements[k+i].StartsWith("<set "))
@@ -161,12 +161,12 @@ public class Parser : MonoBehaviour
                     } else
                     {
                         Debug.Log(elements[k+i]);
-                        frame++;
+                        answerNum++;
                         // Substring(3) drops the first three characters of an answer line.
                         // Example: chat "Intro", second answer block, first answer gives points
                         // "P:Intro_2_A|" plus the set value.
-                        if(frame == 1) { c.bubbles.Add(new Bubble() { answer = frame, text = elements[k + i].Substring(3), points = "P:" + chatName + "_" + ansCount + "_A|" + p }); }
-                        else { c.bubbles.Add(new Bubble() { answer = frame, text = elements[k + i].Substring(3), points = "P:" + chatName + "_" + ansCount + "_B|" + p }); }
+                        if(answerNum == 1) { c.bubbles.Add(new Bubble() { answer = answerNum, text = elements[k + i].Substring(3), points = "P:" + chatName + "_" + ansCount + "_A|" + p }); }
+                        else { c.bubbles.Add(new Bubble() { answer = answerNum, text = elements[k + i].Substring(3), points = "P:" + chatName + "_" + ansCount + "_B|" + p }); }
                         // points format "P:chatName_index_group(A/B)|set"
                         p = string.Empty;
                     }

@@ -121,24 +121,24 @@ public class PortraitFlick : MonoBehaviour
             }
 
             // 5 to 8 sprite swaps, each held for 3 frames.
-            int numOfFlickImgs = Random.Range(5, 9);
+            int numOfSwaps = Random.Range(5, 9);
             int count = 0;
 
             AudioHandler.ah.PlaySound(E_SoundType.glitch);
 
-            while (count < numOfFlickImgs)
+            while (count < numOfSwaps)
             {
                 portrait.sprite = flickImgs[Random.Range(0, numOfFlickImages - filterImg)];
                 // Burn stays between 1 and 1.9 here, milder than the 1 to 7 used on the
                 // background.
                 mat.SetFloat("_Burn", Random.Range(1f, 1.9f));
 
-                int count2 = 3;
+                int framesToSkip = 3;
 
                 //3 skips of frame
-                while (count2 > 0)
+                while (framesToSkip > 0)
                 {
-                    count2--;
+                    framesToSkip--;
 
                     yield return 0;
                 }

@@ -37,19 +37,19 @@ public class ScreenFlick : MonoBehaviour
     /// </summary>
     public IEnumerator FlickAnimation()
     {
-        int numOfFlickImgs = Random.Range(5, 9);
+        int numOfSwaps = Random.Range(5, 9);
         int count = 0;
 
-        while (count < numOfFlickImgs)
+        while (count < numOfSwaps)
         {
             portrait.sprite = flickImgs[Random.Range(0, numOfFlickImages)];
 
-            int count2 = 2;
+            int framesToSkip = 2;
 
             //2 skips of frame
-            while (count2 > 0)
+            while (framesToSkip > 0)
             {
-                count2--;
+                framesToSkip--;
 
                 yield return 0;
             }

@@ -100,8 +100,8 @@ public class UIHandler : MonoBehaviour
         // path uses the index plus one, so selectedGender 0 loads "Char1/Char1".
         if (PlayerPreferences.pp.genderSelected)
         {
-            int gende = PlayerPreferences.pp.selectedGender;
-            portrait1.sprite = Resources.Load<Sprite>("Images/Characters/Char" + (gende + 1) + "/Char" + (gende + 1));
+            int gender = PlayerPreferences.pp.selectedGender;
+            portrait1.sprite = Resources.Load<Sprite>("Images/Characters/Char" + (gender + 1) + "/Char" + (gender + 1));
             portrait2.sprite = portrait1.sprite;
 
             TurnPanelOnImed(loginPanel);
@@ -325,8 +325,8 @@ public class UIHandler : MonoBehaviour
         AudioHandler.ah.StopMusic();
 
         // These waits are reused for many yields instead of being created each time.
-        WaitForSeconds wait1 = new WaitForSeconds(0.5f);
-        WaitForSeconds waitTwo = new WaitForSeconds(4.0f);
+        WaitForSeconds waitOFive = new WaitForSeconds(0.5f);
+        WaitForSeconds waitFour = new WaitForSeconds(4.0f);
         WaitForSeconds waitOTwo = new WaitForSeconds(0.2f);
 
         Transform holder = clickBlock.transform.GetChild(0);
@@ -338,7 +338,7 @@ public class UIHandler : MonoBehaviour
         yield return new WaitForSeconds(2.0f);
 
         CreateRebootText(holder, "BOOT SYSTEM RECOVERY");
-        yield return waitTwo;
+        yield return waitFour;
         CreateRebootText(holder, "HW_VERSION: UNKNOWN");
         // Single-frame yields make these lines appear in quick succession, like a log scrolling.
         yield return null;
@@ -349,13 +349,13 @@ public class UIHandler : MonoBehaviour
         CreateRebootText(holder, "BASEBAND:VERSION: NONE");
         yield return null;
         CreateRebootText(holder, "OVERCLOCKING CPU...");
-        yield return waitTwo;
+        yield return waitFour;
         CreateRebootText(holder, "INITIALIZING NFC TAGS...");
-        yield return wait1;
+        yield return waitOFive;
         CreateRebootText(holder, "Encrypted file detected.");
         yield return null;
         CreateRebootText(holder, "Installing default apk-files...");
-        yield return waitTwo;
+        yield return waitFour;
         CreateRebootText(holder, "-- Secure-Boot: Disable");
         yield return waitOTwo;
         CreateRebootText(holder, "Device is corrupted. It cannot be trusted and may not work properly.");
@@ -365,25 +365,25 @@ public class UIHandler : MonoBehaviour
         CreateRebootText(holder, "Console: disabled");
         yield return waitOTwo;
         CreateRebootText(holder, "VPN interface initialized.");
-        yield return waitTwo;
+        yield return waitFour;
 
         CreateRebootText(holder, "LOADING...");
 
         icon.sprite = bootImages[1];
-        yield return wait1;
+        yield return waitOFive;
 
         AudioHandler.ah.PlaySound(E_SoundType.reboot);
         icon.sprite = bootImages[2];
         yield return waitOTwo;
 
         icon.sprite = bootImages[3];
-        yield return wait1;
+        yield return waitOFive;
 
         icon.sprite = bootImages[4];
         yield return waitOTwo;
 
         icon.sprite = bootImages[5];
-        yield return wait1;
+        yield return waitOFive;
 
         icon.sprite = bootImages[6];
         yield return waitOTwo;
