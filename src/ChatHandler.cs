@@ -903,7 +903,7 @@ public class ChatHandler : MonoBehaviour {
 	}
 
 	int GetNumberOfSuccessfulMissions() {
-		return PlayerPreferences.pp.clientSuccess.Where(a => a == true).ToList().Count();
+		return PlayerPreferences.pp.clientSuccess.Where(a => a == true).Count();
 	}
 
 	void AddGlossaryWord(string wordToAdd) {

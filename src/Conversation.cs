@@ -122,8 +122,7 @@ public class Conversation : MonoBehaviour
             return false;
         }
 
-        // The answer field goes through Convert.ToBoolean, so it must hold a value that converts
-        // to bool, such as "true"/"false" or a number, or this throws.
+        // answer is 0 for a plain line and 1 or 2 for a choice, so any non-zero value is a choice.
         if (System.Convert.ToBoolean(piece.chat.bubbles[piece.bubbleCount].answer))
             return true;
         else
@@ -135,7 +134,7 @@ public class Conversation : MonoBehaviour
     /// </summary>
     public void SpawnNewConversationText()
     {
-        GameObject go = Instantiate(newConversationText, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(newConversationText, new Vector3(0, 0, 0), Quaternion.identity);
         go.transform.GetChild(0).GetComponent<Text>().color = conversationColor;
         go.transform.SetParent(transform);
         go.GetComponent<RectTransform>().localScale = Vector3.one;
@@ -193,7 +192,7 @@ public class Conversation : MonoBehaviour
     /// </summary>
     public void SpawnBubble(string text, bool answer)
     {
-        GameObject go = Instantiate(bubble, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(bubble, new Vector3(0, 0, 0), Quaternion.identity);
 
         if (answer)
         {

@@ -73,16 +73,13 @@ public class GlossaryController : MonoBehaviour
     /// </summary>
     public void TurnWordOn(string str)
     {
-        int i = 0;
         foreach (GameObject go in words)
         {
             // Substring match, so any word whose name contains str is turned on as well.
             if (go.name.Contains(str))
             {
-                words[i].SetActive(true);
+                go.SetActive(true);
             }
-
-            i++;
         }
     }
 }

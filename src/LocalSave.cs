@@ -273,7 +273,6 @@ public class PlayerPreferences : MonoBehaviour {
 		data.convGirlfirend = convGirlfirend;
 		data.convUnknown = convUnknown;
 		data.convClient = convClient;
-		data.convJaks = convJaks;
 		data.chatUnlocks = chatUnlocks;
 		data.wnUnlocks = wnUnlocks;
 		data.discarted = discarted;
@@ -343,7 +342,6 @@ public class PlayerPreferences : MonoBehaviour {
 		isNotFirstTimePlayed = data.isNotFirstTimePlayed;
 		genderSelected = data.genderSelected;
 		selectedGender = data.selectedGender;
-		convJaks = data.convJaks;
 		convJaks = data.convJaks;
 		convWizkid = data.convWizkid;
 		convAnonymous = data.convAnonymous;

@@ -34,22 +34,19 @@ public class RateUsController : MonoBehaviour
     public void SetStars(int numOfStars)
     {
         starRating = numOfStars;
-        int j = 0;
         
         // Always writes all 5 stars, so stars must have at least 5 entries; numOfStars of 0 clears
         // them all.
         for (int i = 0; i < 5; i++)
         {
-            if (j < numOfStars)
+            if (i < numOfStars)
             {
-                stars[j].color = starColor;
+                stars[i].color = starColor;
             }
             else
             {
-                stars[j].color = Color.white;
+                stars[i].color = Color.white;
             }
-
-            j++;
         }
     }
 

@@ -51,7 +51,6 @@ public class SplashScreenUIHandler : MonoBehaviour
             // is why alpha is set exactly once the loop ends.
             time += Time.deltaTime * 2f;
             // Fade the logo in
-            float yPos = -80f * (1f - time);
             cg.alpha = time;
             yield return null;
         }
@@ -62,7 +61,6 @@ public class SplashScreenUIHandler : MonoBehaviour
         while (time < 1f)
         {
             time += Time.deltaTime * 2f;
-            float yPos = -80f * (1f - time);
             cg.alpha = 1f - time;
             yield return null;
         }
