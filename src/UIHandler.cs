@@ -266,11 +266,11 @@ public class UIHandler : MonoBehaviour
         TurnPanelOnImed(mainPanel);
         TurnPanelOnImed(globalPanel);
 
-        float time2 = 0.0f;
-        while (time2 < 1.0f)
+        float fadeTime = 0.0f;
+        while (fadeTime < 1.0f)
         {
-            time2+=Time.deltaTime;
-            clickBlock.GetComponent<CanvasGroup>().alpha = 1.0f - time2;
+            fadeTime+=Time.deltaTime;
+            clickBlock.GetComponent<CanvasGroup>().alpha = 1.0f - fadeTime;
             yield return null;
         }
 
